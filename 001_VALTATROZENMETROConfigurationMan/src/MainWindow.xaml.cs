@@ -147,6 +147,10 @@ namespace Logiciel_ZENMETRO_IHM
 
         private void Clik_Menu_3_1(object sender, RoutedEventArgs Args)
         {
+            if (this.Window_Container.SelectedItem != null && this.Window_Container.SelectedItem.GetType() == typeof(TabItem_Configuration))
+            {
+                new Binding_RadioLinkTest_Form.RadioLinkForm(((TabItem_Configuration)this.Window_Container.SelectedItem)._Product_Management).ShowDialog();
+            }
         }
 
 //General Function

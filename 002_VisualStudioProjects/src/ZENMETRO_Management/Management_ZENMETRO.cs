@@ -9,13 +9,6 @@ using System.IO.Ports;
 
 namespace Business_Layer_ZENMETRO
 {
-    public enum Product_Management_Operation
-    {
-        SERVICE_SENDING, SERVICE_VALUES_MODIFICATION, SERVICE_READING_ORDER,
-        DATA_WRITING_ON_COMMUNICATION, DATA_READING_ON_COMMUNICATION, MODE_COMMAND_OUT,
-        ABORT_OPERATIONS, GLOBAL_READING_REGISTERS, DEFAULT_OPERATION
-    }
-
     public class ZENMETRO_Management
     {
         private Interface_Port_Série.Interface_Port_Série _Interface_Communication;

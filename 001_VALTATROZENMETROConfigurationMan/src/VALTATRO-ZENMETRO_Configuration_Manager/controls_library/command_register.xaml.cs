@@ -411,10 +411,10 @@ namespace Logiciel_ZENMETRO_IHM
         /// </summary>
         private void Get_Owner_Informations()
         {
-            Register_Type = _Product_Management.Service_Information(Register_Name, Service_Information_Type.Type);
-            Label = _Product_Management.Service_Information(Register_Name, Service_Information_Type.Label);
-            Description = _Product_Management.Service_Information(Register_Name, Service_Information_Type.Description);
-            IsOnlyRead = !Convert.ToBoolean(_Product_Management.Service_Information(Register_Name, Service_Information_Type.IsEditable));
+            Register_Type = _Product_Management.Service_Information(Register_Name, Service_Information_Type.TYPE);
+            Label = _Product_Management.Service_Information(Register_Name, Service_Information_Type.LABEL);
+            Description = _Product_Management.Service_Information(Register_Name, Service_Information_Type.DESCRIPTION);
+            IsOnlyRead = !Convert.ToBoolean(_Product_Management.Service_Information(Register_Name, Service_Information_Type.EDITABLE));
             switch (_Register_Type)
             {
                 case "Hexadecimal":

@@ -43,7 +43,7 @@ namespace Logiciel_ZENMETRO_IHM
 
             this.Init_Delegate();
 
-            Local_Address_Box.Text = this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.BLUETOOTH_ADDRESS, new List<string>())[0];
+            Local_Address_Box.Text = this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.LOCAL_BLUETOOTH_ADDRESS, new List<string>())[0];
             this.Status_Connexion_Box.Value = false;
 
             this.Handler_Bluetooth_Delegate = new Bluetooth_Delegate(this.Bluetooth_Result_Treatment);
@@ -198,19 +198,19 @@ namespace Logiciel_ZENMETRO_IHM
             switch (Operation_Bluetooth)
             {
                 case DialogBox_Bluetooth_Operation.CONNECT_TO_REMOTE:
-                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.BLUETOOTH_CONNECTION, new List<string>() { this.Remote_Bluetooth_Address } ) });
+                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.CONNECT_REMOTE, new List<string>() { this.Remote_Bluetooth_Address } ) });
                     break;
 
                 case DialogBox_Bluetooth_Operation.CONNECTION_STATUS:
-                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.CONNECTION_STATUS, new List<string>()) });
+                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.STATUS_CONNECTION, new List<string>()) });
                     break;
 
                 case DialogBox_Bluetooth_Operation.DISCONNECT_TO_REMOTE:
-                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.BLUETOOTH_DISCONNECTION, new List<string>()) });
+                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.DISCONNECT_BLUETOOTH, new List<string>()) });
                     break;
 
                 case DialogBox_Bluetooth_Operation.SCAN_REMOTE:
-                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.BLUETOOTH_SCAN, new List<string>()) });
+                    this.Dispatcher.BeginInvoke(this.Handler_Bluetooth_Delegate, new object[] { Operation_Bluetooth, this._Product_Management.Bluetooth_Function_Management(Bluetooth_Operation.SCAN_PERIPHERIC, new List<string>()) });
                     break;
             }
         }

@@ -150,6 +150,7 @@ namespace Business_Layer_ZENMETRO
             
             do
             {
+                if (ScanProgressEvent != null) ScanProgressEvent(Communication_Port_Tmp.Baud_Rate, Communication_Port_Tmp.Data_Bits, Communication_Port_Tmp.Parity_Value, Communication_Port_Tmp.Stop_Bits, 0);
                 Connexion_Sequence();
                 if (Product_Mode_Command_Active == false)
                 {

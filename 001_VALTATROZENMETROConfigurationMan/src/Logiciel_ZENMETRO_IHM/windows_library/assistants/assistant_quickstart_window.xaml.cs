@@ -202,8 +202,8 @@ namespace Logiciel_ZENMETRO_IHM
 
                         case "Next_Button":
                             this.DialogResult = true;
-                            this.Product_Management1.Global_Function_Management(Product_Global_Operation.GO_Set_Last_Configuration);
-                            this.Product_Management2.Global_Function_Management(Product_Global_Operation.GO_Set_Last_Configuration);
+                            this.Product_Management1.Global_Function_Management(Product_Global_Operation.SAVE_REGISTERS);
+                            this.Product_Management2.Global_Function_Management(Product_Global_Operation.SAVE_REGISTERS);
 
                             this.Close();
                             break;
@@ -335,8 +335,8 @@ namespace Logiciel_ZENMETRO_IHM
             {
                 Command_Register C = new Command_Register(S);
                 C.Register_Type = "Liste";
-                C.Label = Local_Product.Service_Information(S, Service_Information_Type.SIT_Label);
-                C.Description = Local_Product.Service_Information(S, Service_Information_Type.SIT_Description);
+                C.Label = Local_Product.Service_Information(S, Service_Information_Type.LABEL);
+                C.Description = Local_Product.Service_Information(S, Service_Information_Type.DESCRIPTION);
                 C.Display_Values = Local_Product.Service_Values(S);
                 C.Margin = new Thickness(10);
                 this.Parameter_Container.Children.Add(C);
@@ -428,22 +428,22 @@ namespace Logiciel_ZENMETRO_IHM
             switch (Product_Management1.Get_Status())
             {
             //cas product initialized
-                case Status_Product_enum.Status_Product_Initialized:
+                case Status_Product_enum.PRODUCT_READY:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
-                    Product_Management1.Global_Function_Management(Product_Global_Operation.GO_Operational);
-                    if (this.Product_Management1.Configuration_Management_Operation(Configuration_Operation.CO_Version_Recuperation, "") == "VALTATRO53") //If VALTATRO53 => correction of output mode 
+                    Product_Management1.Global_Function_Management(Product_Global_Operation.RESTORE_DEFAULT_REGISTER);
+                    if (this.Product_Management1.Configuration_Management_Operation(Configuration_Operation.FIMRWARE_VERSION, "") == "VALTATRO53") //If VALTATRO53 => correction of output mode 
                     {
                         this.Product_Management1.Setup_Service_Value("S200", new List<String>() { "19" });
                     }
-                    Product_Management1.Global_Function_Management(Product_Global_Operation.GO_Export_Configuration_Start);
+                    Product_Management1.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Success));
                     Timer_Refreshment.Dispose();
                     break;
 
                 //cas mandatory uploader require
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Required:
+                case Status_Product_enum.INCOMPATIBLE_SOFTWARE_VERSION:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
@@ -451,13 +451,12 @@ namespace Logiciel_ZENMETRO_IHM
                     break;
 
                 //cas product uploading
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Process:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Error:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Success:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Initializing:
-                case Status_Product_enum.Status_Product_PortOpennedFailed:
-                case Status_Product_enum.Status_Product_CorruptedInitializationFile:
-                case Status_Product_enum.Status_No_Registered_Product:
+                case Status_Product_enum.INCOMPATIBLE_PRODUCT:
+                case Status_Product_enum.SOFTWARE_PROBLEM:
+                case Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.COMMUNICATION_PROBLEM:
+                case Status_Product_enum.HEADER_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.NO_PRODUCT_RESPONSE:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
@@ -465,7 +464,7 @@ namespace Logiciel_ZENMETRO_IHM
                     break;
 
                 // Cas need pin_code
-                case Status_Product_enum.Status_Product_InitializedButCodePinRequired:
+                case Status_Product_enum.PIN_CODE_REQUEST:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Code_Pin_Window_Management_1));
                     break;
@@ -480,40 +479,39 @@ namespace Logiciel_ZENMETRO_IHM
         {
             switch (Product_Management2.Get_Status())
             {
-                case Status_Product_enum.Status_Product_Initialized:
+                case Status_Product_enum.PRODUCT_READY:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
-                    Product_Management2.Global_Function_Management(Product_Global_Operation.GO_Operational);
-                    if (this.Product_Management2.Configuration_Management_Operation(Configuration_Operation.CO_Version_Recuperation, "") == "VALTATRO53") //If VALTATRO53 => correction of output mode 
+                    Product_Management2.Global_Function_Management(Product_Global_Operation.RESTORE_DEFAULT_REGISTER);
+                    if (this.Product_Management2.Configuration_Management_Operation(Configuration_Operation.FIMRWARE_VERSION, "") == "VALTATRO53") //If VALTATRO53 => correction of output mode 
                     {
                         this.Product_Management2.Setup_Service_Value("S200", new List<String>() { "19" });
                     }
-                    Product_Management2.Global_Function_Management(Product_Global_Operation.GO_Export_Configuration_Start);
+                    Product_Management2.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
                     
                     //We are in bluetooth case
-                    if (Product_Management1.Description_Product(Product_Information_Type.PIT_Display_Name, Serial_Parameter.SP_Flow_Speed)[0] == "BLUETOOTH")
+                    if (Product_Management1.Description_Product(Product_Information_Type.PRODUCT_CATEGORY, Serial_Parameter.BAUDRATE)[0] == "BLUETOOTH")
                     {
-                        Product_Management1.Bluetooth_Function_Management(Bluetooth_Operation.BO_Setup_Pairing_Address, Product_Management2.Bluetooth_Function_Management(Bluetooth_Operation.BO_Get_Pairing_Address, new List<String>()));
+                        Product_Management1.Bluetooth_Function_Management(Bluetooth_Operation.CONNECT_REMOTE, Product_Management2.Bluetooth_Function_Management(Bluetooth_Operation.LOCAL_BLUETOOTH_ADDRESS, new List<String>()));
                     }
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Success));
                     Timer_Refreshment.Dispose();
                     break;
 
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Required:
+                case Status_Product_enum.INCOMPATIBLE_SOFTWARE_VERSION:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
                     Timer_Refreshment.Dispose();
                     break;
 
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Process:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Error:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Success:
-                case Status_Product_enum.Status_Product_Mandatory_Upgrade_Initializing:
-                case Status_Product_enum.Status_Product_PortOpennedFailed:
-                case Status_Product_enum.Status_Product_CorruptedInitializationFile:
-                case Status_Product_enum.Status_No_Registered_Product:
+                case Status_Product_enum.INCOMPATIBLE_PRODUCT:
+                case Status_Product_enum.SOFTWARE_PROBLEM:
+                case Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.COMMUNICATION_PROBLEM:
+                case Status_Product_enum.HEADER_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.NO_PRODUCT_RESPONSE:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
 
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
@@ -521,7 +519,7 @@ namespace Logiciel_ZENMETRO_IHM
                     break;
 
                 // Cas need pin_code
-                case Status_Product_enum.Status_Product_InitializedButCodePinRequired:
+                case Status_Product_enum.PIN_CODE_REQUEST:
                     Timer_Refreshment.Change(Timeout.Infinite, 0);  // !Faire sauter le rafraichissement!
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Timer_Treatment_Delegate(Code_Pin_Window_Management_2));
                     break;
@@ -595,11 +593,11 @@ namespace Logiciel_ZENMETRO_IHM
             
             this.Scan_Status_Display.Content = this.Product_Management1.Get_String_Status();
 
-            if (Product_Management1.Get_Status() == Status_Product_enum.Status_Product_Non_Valid_Code_Pin)
+            if (Product_Management1.Get_Status() == Status_Product_enum.FIRWARE_VERSION_READING)
             {
                 Product_Management1.Finalize_Initialization();
 
-                if (Product_Management1.Get_Status() == Status_Product_enum.Status_Product_Initialized)
+                if (Product_Management1.Get_Status() == Status_Product_enum.PRODUCT_READY)
                 {
                     this.Treatment_Scan_Success();
                 }
@@ -628,11 +626,11 @@ namespace Logiciel_ZENMETRO_IHM
             
             Scan_Status_Display.Content = this.Product_Management2.Get_String_Status();
 
-            if (Product_Management2.Get_Status() == Status_Product_enum.Status_Product_Non_Valid_Code_Pin)
+            if (Product_Management2.Get_Status() == Status_Product_enum.FIRWARE_VERSION_READING)
             {
                 Product_Management2.Finalize_Initialization();
 
-                if (Product_Management2.Get_Status() == Status_Product_enum.Status_Product_Initialized)
+                if (Product_Management2.Get_Status() == Status_Product_enum.PRODUCT_READY)
                 {
                     this.Treatment_Scan_Success();
                 }

@@ -28,7 +28,7 @@ namespace Logiciel_ZENMETRO_IHM
             Init_Delegate();
             this._Product_Management = Product_Management;
             Launch_Button.IsEnabled = false;
-            Product_Name_Display.Content = this._Product_Management.Description_Product(Product_Information_Type.PIT_Name, Serial_Parameter.SP_Flow_Speed)[0];
+            Product_Name_Display.Content = this._Product_Management.Description_Product(Product_Information_Type.PRODUCT_NAME, Serial_Parameter.BAUDRATE)[0];
         }
 
         private void Init_Delegate()
@@ -111,7 +111,7 @@ namespace Logiciel_ZENMETRO_IHM
 
         private void Export_Treatment_Function()
         {
-            _Product_Management.Configuration_Management_Operation(Configuration_Operation.CO_Export_Configuration, this.FilePath);
+            _Product_Management.Configuration_Management_Operation(Configuration_Operation.EXPORT_REGISTERS, this.FilePath);
         }
     }
 }

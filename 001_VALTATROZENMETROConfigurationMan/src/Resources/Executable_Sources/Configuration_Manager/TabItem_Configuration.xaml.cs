@@ -69,7 +69,7 @@ namespace Logiciel_ZENMETRO_IHM
             Scan_Thread.Start();
 
             // Header
-            _WindowName = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Serial_Number, Serial_Parameter.Current_Serial_Number)[0] + " : " + _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Mode, Serial_Parameter.Current_Serial_Number)[0];
+            _WindowName = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.COMMUNICATION_INFORMATION, Serial_Parameter.PORT_NAME)[0] + " : " + _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_NAME, Serial_Parameter.PORT_NAME)[0];
             Header_TabItem Header = new Header_TabItem(this) { Title = _WindowName };
             this.Header = Header;
 
@@ -108,10 +108,10 @@ namespace Logiciel_ZENMETRO_IHM
                     Stop_Thread();
 
                     // Verify if register modification not saved
-                    if (Convert.ToBoolean(_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Parameter_Is_Modified, Serial_Parameter.Current_Serial_Number)[0]) && !Abort_Config)
+                    if (Convert.ToBoolean(_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.REGISTERS_UNSAVED, Serial_Parameter.PORT_NAME)[0]) && !Abort_Config)
                     {
                         Confirm_DialogBox fenConf = new Confirm_DialogBox("Are you sure to quit whithout saving registers?", true, "Save", "Quit");
-                        fenConf.Title = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Serial_Number, Serial_Parameter.Current_Serial_Number)[0] + " : " + _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Mode, Serial_Parameter.Current_Serial_Number)[0];
+                        fenConf.Title = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.COMMUNICATION_INFORMATION, Serial_Parameter.PORT_NAME)[0] + " : " + _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_NAME, Serial_Parameter.PORT_NAME)[0];
                         if (fenConf.ShowDialog() == true)
                         { Force_Quit = true; }
                     }
@@ -139,10 +139,10 @@ namespace Logiciel_ZENMETRO_IHM
         {
 
             // Ajoute les labels categorie
-            Main_Register_Container.Columns = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Register_Group, Serial_Parameter.Current_Serial_Number).Count;
+            Main_Register_Container.Columns = _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.GROUP_LABEL, Serial_Parameter.PORT_NAME).Count;
             Main_Register_Container.Rows = 1;
 
-            foreach (string Groupe in _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Register_Group, Serial_Parameter.Current_Serial_Number))
+            foreach (string Groupe in _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.GROUP_LABEL, Serial_Parameter.PORT_NAME))
             {
 
                 WrapPanel GroupRegisters = new WrapPanel() { HorizontalAlignment = HorizontalAlignment.Center, Orientation = Orientation.Vertical };
@@ -153,7 +153,7 @@ namespace Logiciel_ZENMETRO_IHM
             }
 
             // Produit uniquement Bluetooth
-            if (_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Interface, Serial_Parameter.Current_Serial_Number)[0] == "BLUETOOTH")
+            if (_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_CATEGORY, Serial_Parameter.PORT_NAME)[0] == "BLUETOOTH")
             {
                 Bluetooth_Button.Visibility = Visibility.Visible;
             }
@@ -163,14 +163,14 @@ namespace Logiciel_ZENMETRO_IHM
             Picture_Product.BeginInit();
             try
             {
-                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picutre_Library_Folder, _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Picture_File, Serial_Parameter.Current_Serial_Number)[0]));
+                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picutre_Library_Folder, _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_PICTURE, Serial_Parameter.PORT_NAME)[0]));
 
                 Picture_Product.DecodePixelWidth = 500;
                 Picture_Product.EndInit();
 
                 Product_Picture.Source = Picture_Product;
 
-                if (_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Web_Site, Serial_Parameter.Current_Serial_Number)[0] != "")
+                if (_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.INTERNET_LINK, Serial_Parameter.PORT_NAME)[0] != "")
                 {
                     Product_Picture.MouseDown += new MouseButtonEventHandler(Handler_Web_Connection);
                     Product_Picture.ToolTip = "Click to access product web page";
@@ -188,10 +188,10 @@ namespace Logiciel_ZENMETRO_IHM
 
             foreach (string Service in _Product_Management.List_Services(false))
             {
-                if (_Product_Management.Service_Information(Service, Service_Information_Type.Service_Group) != null)
+                if (_Product_Management.Service_Information(Service, Service_Information_Type.GROUP) != null)
                 {
                     newBox = new Command_Register(Service, _Product_Management) { Margin = new Thickness(0, 5, 0, 5) };
-                    _GroupContainer_Dictionary[_Product_Management.Service_Information(Service, Service_Information_Type.Service_Group)].Children.Add(newBox);
+                    _GroupContainer_Dictionary[_Product_Management.Service_Information(Service, Service_Information_Type.GROUP)].Children.Add(newBox);
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace Logiciel_ZENMETRO_IHM
             {
                 try
                 {
-                    Process.Start(_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Web_Site, Serial_Parameter.Current_Serial_Number)[0]);
+                    Process.Start(_Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.INTERNET_LINK, Serial_Parameter.PORT_NAME)[0]);
                 }
                 catch { }
             }
@@ -238,7 +238,7 @@ namespace Logiciel_ZENMETRO_IHM
             Confirm_DialogBox fenConf = new Confirm_DialogBox("Do you want to save register values ?", true, "Save", "Cancel") { Owner = Window.GetWindow(this) };
             if (fenConf.ShowDialog() == true)
             {
-                _Product_Management.Global_Function_Management(Product_Global_Operation.Product_Save_Registers);
+                _Product_Management.Global_Function_Management(Product_Global_Operation.SAVE_REGISTERS);
             }
         }
 
@@ -264,13 +264,13 @@ namespace Logiciel_ZENMETRO_IHM
         // Restore
         private void Restore_Treatment_Function()
         {
-            _Product_Management.Global_Function_Management(Product_Global_Operation.Product_Restore_Registers);
-            _Product_Management.Global_Function_Management(Product_Global_Operation.Product_Reboot_Radio);
+            _Product_Management.Global_Function_Management(Product_Global_Operation.RESTORE_DEFAULT_REGISTER);
+            _Product_Management.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
             do
             {
                 Thread.Sleep(20);
             }
-            while (_Product_Management.Get_Status() != Status_Product_enum.Ready_To_Talk);
+            while (_Product_Management.Get_Status() != Status_Product_enum.PRODUCT_READY);
         }
 
         // Thread d'affichage des registres
@@ -284,7 +284,7 @@ namespace Logiciel_ZENMETRO_IHM
                 // Treatment
                 switch (_Product_Management.Get_Status())
                 {
-                    case Status_Product_enum.Listen_Timeout:
+                    case Status_Product_enum.NO_PRODUCT_RESPONSE:
                         {
                             _Product_Management.Release_Status();
 
@@ -293,14 +293,14 @@ namespace Logiciel_ZENMETRO_IHM
                             }
                             break;
                         }
-                    case Status_Product_enum.Reboot_Product_OK:
+                    case Status_Product_enum.INVALID_PARAMETERS_COHERENCY:
                         {
                             _Product_Management.Release_Status();
                             this.Dispatcher.Invoke(new Display_Delegate(Delegate_To_Treat_Parameters_Coherency));
                             break;
                         }
                     // Warning 1
-                    case Status_Product_enum.Warning_Power_Register_Degrade:
+                    case Status_Product_enum.WARNING_STATE_1:
                         {
                             _Product_Management.Release_Status();
 
@@ -310,7 +310,7 @@ namespace Logiciel_ZENMETRO_IHM
                             break;
                         }
                     // Warning 2
-                    case Status_Product_enum.Warning_Power_Register_OutOfRange:
+                    case Status_Product_enum.WARNING_STATE_2:
                         {
                             _Product_Management.Release_Status();
 

@@ -48,8 +48,8 @@ namespace Logiciel_ZENMETRO_IHM
             ProductManagement2 = Product_Management2;
 
             // Label write
-            Information_Product1_Box.Content = ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Serial_Number, Serial_Parameter.Current_Serial_Number)[0] + " : " + ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Mode, Serial_Parameter.Current_Serial_Number)[0];
-            Information_Product2_Box.Content = ProductManagement2.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Serial_Number, Serial_Parameter.Current_Serial_Number)[0] + " : " + ProductManagement2.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Mode, Serial_Parameter.Current_Serial_Number)[0];
+            Information_Product1_Box.Content = ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.COMMUNICATION_INFORMATION, Serial_Parameter.PORT_NAME)[0] + " : " + ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_NAME, Serial_Parameter.PORT_NAME)[0];
+            Information_Product2_Box.Content = ProductManagement2.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.COMMUNICATION_INFORMATION, Serial_Parameter.PORT_NAME)[0] + " : " + ProductManagement2.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_NAME, Serial_Parameter.PORT_NAME)[0];
 
             // Event
             Communication_Box_Product1.TextChanged += TextChanged_On_Writing_Box;
@@ -78,13 +78,13 @@ namespace Logiciel_ZENMETRO_IHM
             Picture_Product.BeginInit();
             try
             {
-                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picutre_Library_Folder, ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Picture_File, Serial_Parameter.Current_Serial_Number)[0]));
+                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picutre_Library_Folder, ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_PICTURE, Serial_Parameter.PORT_NAME)[0]));
                 Picture_Product.DecodePixelWidth = 500;
                 Picture_Product.EndInit();
 
                 Product_Picture.Source = Picture_Product;
 
-                if (ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Web_Site, Serial_Parameter.Current_Serial_Number)[0] != "")
+                if (ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.INTERNET_LINK, Serial_Parameter.PORT_NAME)[0] != "")
                 {
                     Product_Picture.MouseDown += new MouseButtonEventHandler(Handler_Web_Connection);
                     Product_Picture.ToolTip = "Click to access product web page";
@@ -101,7 +101,7 @@ namespace Logiciel_ZENMETRO_IHM
             {
                 try
                 {
-                    Process.Start(ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Web_Site, Serial_Parameter.Current_Serial_Number)[0]);
+                    Process.Start(ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.INTERNET_LINK, Serial_Parameter.PORT_NAME)[0]);
                 }
                 catch { }
             }
@@ -110,9 +110,9 @@ namespace Logiciel_ZENMETRO_IHM
         // Close treatment
         public void Close_Treatment()
         {
-            if (ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.Product_Interface, Serial_Parameter.Current_Serial_Number)[0] == "BLUETOOTH")
+            if (ProductManagement1.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_CATEGORY, Serial_Parameter.PORT_NAME)[0] == "BLUETOOTH")
             {
-                ProductManagement1.Bluetooth_Function_Management(Bluetooth_Operation.Bluetooth_Close_Session, new System.Collections.Generic.List<string>());
+                ProductManagement1.Bluetooth_Function_Management(Bluetooth_Operation.DISCONNECT_BLUETOOTH, new System.Collections.Generic.List<string>());
             }
 
             // Abort product

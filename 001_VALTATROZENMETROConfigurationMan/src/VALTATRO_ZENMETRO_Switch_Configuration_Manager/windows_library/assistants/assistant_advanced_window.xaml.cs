@@ -255,18 +255,18 @@ namespace Logiciel_ZENMETRO_IHM
             Parameter_Container.Children.Clear();
             foreach (string Name in Product_Management.List_Services(Scan_Parameters))
             {
-                string Style = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Style);
+                string Style = Product_Management.Service_Information(Name, Service_Information_Type.INIT_TYPE);
                 if (Style == "Entier")
                 {
                     Parameter_Container.Children.Add(new Command_Register(Name)
                     {
                         Register_Type = Style,
-                        Label = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Label),
-                        Description = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Description),
+                        Label = Product_Management.Service_Information(Name, Service_Information_Type.LABEL),
+                        Description = Product_Management.Service_Information(Name, Service_Information_Type.DESCRIPTION),
                         Margin = new Thickness(10),
-                        Value = Product_Management.Service_Information(Name, Service_Information_Type.Info_Integer_Value),
-                        MinValue = Convert.ToInt64(Product_Management.Service_Information(Name, Service_Information_Type.Info_Min_Value)),
-                        MaxValue = Convert.ToInt64(Product_Management.Service_Information(Name, Service_Information_Type.Info_Max_Value))
+                        Value = Product_Management.Service_Information(Name, Service_Information_Type.VALUE),
+                        MinValue = Convert.ToInt64(Product_Management.Service_Information(Name, Service_Information_Type.MIN_VALUE)),
+                        MaxValue = Convert.ToInt64(Product_Management.Service_Information(Name, Service_Information_Type.MAX_VALUE))
                     });
                 }
                 else
@@ -274,11 +274,11 @@ namespace Logiciel_ZENMETRO_IHM
                     Parameter_Container.Children.Add(new Command_Register(Name)
                     {
                         Register_Type = Style,
-                        Label = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Label),
-                        Description = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Description),
+                        Label = Product_Management.Service_Information(Name, Service_Information_Type.LABEL),
+                        Description = Product_Management.Service_Information(Name, Service_Information_Type.DESCRIPTION),
                         Display_Values = Product_Management.Service_Values(Name),
                         Margin = new Thickness(10),
-                        Value = Product_Management.Service_Information(Name, Service_Information_Type.Info_Command_Value)
+                        Value = Product_Management.Service_Information(Name, Service_Information_Type.DEFAULT_VALUE)
                     });
                 }
             }
@@ -348,28 +348,28 @@ namespace Logiciel_ZENMETRO_IHM
         {
             switch (Product_Management.Get_Status())
             {
-                case Status_Product_enum.Scan_Success:
+                case Status_Product_enum.PRODUCT_READY:
                     Timer_Refreshment.Change(-1, -1);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Success));
                     Timer_Refreshment.Dispose();
                     break;
-                case Status_Product_enum.ZENMETRO_Not_Present:
-                case Status_Product_enum.Not_Scanned:
-                case Status_Product_enum.Invalid_Baud_Rate:
-                case Status_Product_enum.Invalid_Passerelle:
-                case Status_Product_enum.Hardware_Problem:
-                case Status_Product_enum.Scan_Failed:
-                case Status_Product_enum.Unsupported_Product:
+                case Status_Product_enum.NO_PRODUCT_RESPONSE:
+                case Status_Product_enum.SOFTWARE_PROBLEM:
+                case Status_Product_enum.COMMUNICATION_PROBLEM:
+                case Status_Product_enum.HEADER_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM:
+                case Status_Product_enum.INCOMPATIBLE_SOFTWARE_VERSION:
+                case Status_Product_enum.INCOMPATIBLE_PRODUCT:
                     Timer_Refreshment.Change(-1, -1);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
                     Timer_Refreshment.Dispose();
                     break;
-                case Status_Product_enum.CodePin_Requested:
+                case Status_Product_enum.PIN_CODE_REQUEST:
                     Timer_Refreshment.Change(-1, 0);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Code_Pin_Window_Management));
                     break;
-                case Status_Product_enum.Initialisation_Process:
-                case Status_Product_enum.Scan_Initiated:
+                case Status_Product_enum.INITIALIZATION:
+                case Status_Product_enum.PRODUCT_CONNECTION:
                 default:
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Increment_Progress_Bar));
                     break;
@@ -392,7 +392,7 @@ namespace Logiciel_ZENMETRO_IHM
         {
             ProgressBarBox.Value = ProgressBarBox.Maximum;
             Scan_Status_Display.Content = Product_Management.Get_String_Status();
-            Product_Management.Global_Function_Management(Product_Global_Operation.Perform_Packet_Analyzer);
+            Product_Management.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
             Next_Button.Content = "Finish";
             Next_Button.IsEnabled = true;
         }
@@ -418,10 +418,10 @@ namespace Logiciel_ZENMETRO_IHM
 
             Scan_Status_Display.Content = Product_Management.Get_String_Status();
             
-            if (Product_Management.Get_Status() == Status_Product_enum.Parameter_Change_Permission)
+            if (Product_Management.Get_Status() == Status_Product_enum.FIRWARE_VERSION_READING)
             {
                 Product_Management.Finalize_Initialization();
-                if(Product_Management.Get_Status() == Status_Product_enum.Scan_Success) Treatment_Scan_Success();
+                if(Product_Management.Get_Status() == Status_Product_enum.PRODUCT_READY) Treatment_Scan_Success();
             }
         }
     }

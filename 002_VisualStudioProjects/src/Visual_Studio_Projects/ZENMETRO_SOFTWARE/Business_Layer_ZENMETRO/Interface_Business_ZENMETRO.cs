@@ -486,7 +486,7 @@ namespace Business_Layer_ZENMETRO
         public List<string> Read_Service_Value(string Service_Name)
         {
             // Store the order to do
-            ZENMETRO_Running.Ask_Operation(Product_Management_Operation.SERVICE_READING, new List<string>() { Service_Name });
+            ZENMETRO_Running.Ask_Operation(Product_Management_Operation.SERVICE_READING_ORDER, new List<string>() { Service_Name });
             // Wait the value to be returned
             Waiting_Information_Function(Service_Name);
             // Return the value
@@ -557,7 +557,7 @@ namespace Business_Layer_ZENMETRO
             // If the class is not null
             if (ZENMETRO_Running!=null)
             {
-                ZENMETRO_Running.Ask_Operation(Product_Management_Operation.DATA_SENDING_ON_COMMUNICATION, new List<string>() { data });
+                ZENMETRO_Running.Ask_Operation(Product_Management_Operation.DATA_WRITING_ON_COMMUNICATION, new List<string>() { data });
             }
         }
         /// <summary>

@@ -5,7 +5,7 @@ namespace Business_Layer_ZENMETRO
     /// <summary>
     /// This class contain Software Options
     /// </summary>
-    public class Options_Class
+    public partial class Options_Class
     {
         #region Variables
         static public string Product_Description_Folder { get; private set; }

@@ -157,11 +157,10 @@ namespace Business_Layer_ZENMETRO
         public List<string> Operation_Arguments;
     }
 
-    public class Options_Class
+    public partial class Options_Class
     {
         public static String Configuration_Folder { get; private set; }
         public static String Picutre_Library_Folder { get; private set; }
-        public static String Product_Description_Folder { get; private set; }
         public static String Data_File_Folder { get; set; }
 
         public Options_Class()
