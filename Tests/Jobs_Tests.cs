@@ -195,14 +195,15 @@ namespace Business_Layer_ZENMETRO_Tests
                 Grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
                 Form.Show();
                 ((Button)Form.Controls.Find("bpStart", true)[0]).PerformClick();
-                for (int Wait = 0; Wait < 650; Wait++)
+                List<DataGridViewRow> Rows = new List<DataGridViewRow>();
+                for (int Wait = 0; Wait < 1500 && !Rows.Any(Row => Row.Cells["ID"].Value.Equals(3)); Wait++)
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
+                    Rows = Grid.Rows.Cast<DataGridViewRow>().Where(Row => !Row.IsNewRow).ToList();
                 }
                 ((Button)Form.Controls.Find("bpStop", true)[0]).PerformClick();
 
-                List<DataGridViewRow> Rows = Grid.Rows.Cast<DataGridViewRow>().Where(Row => !Row.IsNewRow).ToList();
                 Assert.Equal(3, Rows.Count);
                 Assert.All(Rows, Row => Assert.Equal("-80 dBm -75 dBm OK", Row.Cells["RSSI_Local"].Value + " " + Row.Cells["RSSI_Remote"].Value + " " + Row.Cells["Status"].Value));
                 Assert.Equal("12345678_3_PAYLOAD", Rows[2].Cells["Data"].Value);
