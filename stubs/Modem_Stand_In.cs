@@ -109,7 +109,7 @@ namespace Modem_Stand_In
             {
                 if (!Command_Mode)
                 {
-                    Locked = Pin_On_Value != null && Registers[Key_Register("pin_code_enable")] == Pin_On_Value;
+                    Locked = Pin_On_Value != null && Registers[Service_Name("pin_code_enable")] == Pin_On_Value;
                 }
                 Command_Mode = true;
                 Answer(Header.Element("command_mode_in").Element("confirmation").Value);
@@ -134,19 +134,19 @@ namespace Modem_Stand_In
             string Name = Command.Split(' ')[0];
             string Pin_Access = Header.Element("pin_code_access").Element("string_command").Value;
 
-            if (Name == Instruction_Name("mode_commande_out"))
+            if (Name == Service_Name("mode_commande_out"))
             {
                 Command_Mode = false;
                 return Ack;
             }
             if (Command.StartsWith(Pin_Access))
             {
-                Locked = Locked && Command.Substring(Pin_Access.Length) != Registers[Key_Register("pin_code_value_register")];
+                Locked = Locked && Command.Substring(Pin_Access.Length) != Registers[Service_Name("pin_code_value_register")];
                 return Locked ? Header.Element("pin_code_access").Element("error").Value : Header.Element("pin_code_access").Element("confirmation").Value;
             }
-            if (Name == Instruction_Name("pin_code_desactivation"))
+            if (Name == Service_Name("pin_code_desactivation"))
             {
-                Locked = Locked && Argument != Registers[Key_Register("pin_code_value_register")];
+                Locked = Locked && Argument != Registers[Service_Name("pin_code_value_register")];
                 return Locked ? Nack : Ack;
             }
             if (Locked)
@@ -157,31 +157,31 @@ namespace Modem_Stand_In
             {
                 return Firmware + "\r\n";
             }
-            if (Name == Instruction_Name("registers_display"))
+            if (Name == Service_Name("registers_display"))
             {
                 string Separator = Service_Of(Key("registers_display")).Element("Value_Description").Element("Response_Separator").Value;
                 return string.Concat(Registers.Select(Register => Register.Key + "=" + Register.Value + Separator));
             }
-            if (Name == Instruction_Name("registers_reset"))
+            if (Name == Service_Name("registers_reset"))
             {
                 Reset_Registers();
                 return Ack;
             }
-            if (Name == Instruction_Name("save_registers"))
+            if (Name == Service_Name("save_registers"))
             {
                 return Ack;
             }
-            if (Name == Instruction_Name("bluetooth_scan"))
+            if (Name == Service_Name("bluetooth_scan"))
             {
                 return string.Concat(Remotes.Select(Remote => "Address=" + Remote + ", ClassOfDevice=001F00\r\n")) + Ack;
             }
-            if (Name == Instruction_Name("bluetooth_status_connection"))
+            if (Name == Service_Name("bluetooth_status_connection"))
             {
                 return Linked ? "LINK ESTABLISHED\r\n" : "LINK RELEASED\r\n";
             }
-            if (Name == Instruction_Name("connect_to_bluetooth") || Name == Instruction_Name("disconnect_bluetooth"))
+            if (Name == Service_Name("connect_to_bluetooth") || Name == Service_Name("disconnect_bluetooth"))
             {
-                Linked = Name == Instruction_Name("connect_to_bluetooth");
+                Linked = Name == Service_Name("connect_to_bluetooth");
                 return Ack;
             }
             if (Command.StartsWith("AT") && Command.EndsWith("?") && Registers.ContainsKey(Command.Substring(2, Command.Length - 3)))
@@ -225,15 +225,10 @@ namespace Modem_Stand_In
             return Configuration.Element("Liste_Services").Elements("Service").FirstOrDefault(Service => Service.Element("Reference").Value == Service_Key);
         }
 
-        static string Instruction_Name(string Element_Name)
+        static string Service_Name(string Element_Name)
         {
             XElement Service = Service_Of(Key(Element_Name));
             return Service == null ? null : Service.Element("Value_Description").Element("Name").Value;
-        }
-
-        static string Key_Register(string Element_Name)
-        {
-            return Service_Of(Key(Element_Name)).Element("Value_Description").Element("Name").Value;
         }
         #endregion
     }

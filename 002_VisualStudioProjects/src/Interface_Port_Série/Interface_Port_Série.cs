@@ -24,7 +24,6 @@ namespace Interface_Port_Série
         #endregion
 
         #region Public methods
-        // A closed port reads nothing and writes nothing: the callers send before knowing whether it opened
         /// <summary>
         /// Apply the pairs "NAME", value; PORT_NAME is an index in the last Get_Port_Names list
         /// </summary>
@@ -92,6 +91,7 @@ namespace Interface_Port_Série
             Disposed = true;
         }
 
+        // A closed port reads nothing and writes nothing: the callers send before knowing whether it opened
         public void Flush_Buffers()
         {
             if (Serial_Port.IsOpen)
