@@ -66,7 +66,7 @@ namespace Business_Layer_ZENMETRO_Tests
         [Fact]
         public void Pin_Code_Is_Asked_And_Only_The_Right_One_Opens()
         {
-            using (Modem Modem = new Modem("pin", "ZENMETRO_RADIO", "ZRM-V1.2.0", "S240=1", "S241=4321"))
+            using (Modem Modem = new Modem("pin", "ZENMETRO_RADIO", "ZRM-V1.2.0", "S101=9", "S240=1", "S241=4321"))
             {
                 Interface_Business_ZENMETRO Product = Modem.Select("ZENMETRO_RADIO");
                 Product.Setup_Port_Parameters(Modem.Port_Parameters(Product, true));
@@ -76,6 +76,10 @@ namespace Business_Layer_ZENMETRO_Tests
                 Assert.True(Product.Disable_Code_Pin("4321"));
                 Product.Finalize_Initialization();
                 Assert.Equal(Status_Product_enum.PRODUCT_READY, Product.Get_Status());
+                Product.Global_Function_Management(Product_Global_Operation.RESTORE_DEFAULT_REGISTER);
+                Product.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
+                Modem.Wait_Idle(Product);
+                Assert.Equal("5", Product.Read_Register_Value("S101"));
                 Product.Dispose(false);
             }
         }
@@ -159,6 +163,7 @@ namespace Business_Layer_ZENMETRO_Tests
             {
                 Interface_Business_ZENMETRO Product = Modem.Connect("ZENMETRO_BLUETOOTH");
                 Assert.Equal("BLUETOOTH", Product.Description_Product(Product_Information_Type.PRODUCT_CATEGORY)[0]);
+                Assert.False(Product.Is_Register_Supported("S230"));
                 Assert.Equal(new[] { "0012F3000001" }, Product.Bluetooth_Function_Management(Bluetooth_Operation.LOCAL_BLUETOOTH_ADDRESS, new List<string>()));
                 Assert.Equal(new[] { "False" }, Product.Bluetooth_Function_Management(Bluetooth_Operation.STATUS_CONNECTION, new List<string>()));
                 Assert.Equal(new[] { "A1B2C3D4E5F6", "0A0B0C0D0E0F" }, Product.Bluetooth_Function_Management(Bluetooth_Operation.SCAN_PERIPHERIC, new List<string>()));

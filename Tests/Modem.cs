@@ -19,6 +19,7 @@ namespace Business_Layer_ZENMETRO_Tests
         public static string Root = Find_Root(AppDomain.CurrentDomain.BaseDirectory);
         public static string Products = Path.Combine(Root, "001_VALTATROZENMETROConfigurationMan", "Descriptions Produit");
         public string Port { get; private set; }
+        public List<string> Commands = new List<string>();
         private Process Socat;
         #endregion
 
@@ -27,7 +28,9 @@ namespace Business_Layer_ZENMETRO_Tests
         {
             Port = "/dev/ttyUSB_" + Name;
             File.Delete(Port);
-            Socat = Process.Start(new ProcessStartInfo("bash", Path.Combine(Root, "stubs", "Start_Modem.sh") + " " + Name + " " + Family + " " + Firmware + " " + string.Join(" ", Arguments)) { UseShellExecute = false });
+            Socat = Process.Start(new ProcessStartInfo("bash", Path.Combine(Root, "stubs", "Start_Modem.sh") + " " + Name + " " + Family + " " + Firmware + " " + string.Join(" ", Arguments)) { UseShellExecute = false, RedirectStandardError = true });
+            Socat.ErrorDataReceived += (Sender, Line) => { if (Line.Data != null) Commands.Add(Line.Data); };
+            Socat.BeginErrorReadLine();
             for (int Wait = 0; Wait < 100 && !File.Exists(Port); Wait++)
             {
                 Thread.Sleep(50);

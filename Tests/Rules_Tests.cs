@@ -87,6 +87,22 @@ namespace Business_Layer_ZENMETRO_Tests
         }
 
         [Fact]
+        public void Closing_With_Save_After_Data_Mode_Sends_The_Save()
+        {
+            using (Modem Modem = new Modem("close", "ZENMETRO_RADIO", "ZRM-V1.2.0"))
+            {
+                Interface_Business_ZENMETRO Product = Modem.Connect("ZENMETRO_RADIO");
+                Product.Setup_Service_Value("S101", new List<string>() { "7" });
+                Modem.Wait_Idle(Product);
+                Product.Send_Data("hi");
+                Assert.Equal("Khi", Modem.Receive(Product));
+                int Before = Modem.Commands.Count;
+                Product.Dispose(true);
+                Assert.Equal(new[] { "AT&W", "ATO" }, Modem.Commands.GetRange(Before, Modem.Commands.Count - Before));
+            }
+        }
+
+        [Fact]
         public void Broken_Configuration_File_Is_Refused()
         {
             string File_Path = Path.GetTempFileName();

@@ -1,6 +1,7 @@
 // Stand-in for a ZENMETRO modem (a device, not rebuilt): it reads the serial bytes on its stdin and answers on
 // its stdout, behind a pseudo-terminal (Start_Modem.sh). It speaks the commands of the product files of the
-// current folder: <family>_Header.xml and the configuration file that it names.
+// current folder: <family>_Header.xml and the configuration file that it names. Each command it treats is
+// written on its stderr, as a line monitor would show it.
 // Arguments: <family> <firmware version string> [REGISTER=VALUE ...] [remote Bluetooth address ...]
 using System;
 using System.Collections.Generic;
@@ -130,6 +131,7 @@ namespace Modem_Stand_In
 
         static string Treat_Command(string Command)
         {
+            Console.Error.WriteLine(Command);
             string Argument = Command.Contains(" ") ? Command.Substring(Command.IndexOf(' ') + 1) : "";
             string Name = Command.Split(' ')[0];
             string Pin_Access = Header.Element("pin_code_access").Element("string_command").Value;

@@ -147,7 +147,7 @@ namespace Logiciel_ZENMETRO_IHM
 
         private void Clik_Menu_3_1(object sender, RoutedEventArgs Args)
         {
-            if (this.Window_Container.SelectedItem != null && this.Window_Container.SelectedItem.GetType() == typeof(TabItem_Configuration))
+            if (this.Window_Container.SelectedItem != null && this.Window_Container.SelectedItem.GetType() == typeof(TabItem_Configuration) && ((TabItem_Configuration)this.Window_Container.SelectedItem)._Product_Management.Is_Register_Supported("S230"))
             {
                 new Binding_RadioLinkTest_Form.RadioLinkForm(((TabItem_Configuration)this.Window_Container.SelectedItem)._Product_Management).ShowDialog();
             }

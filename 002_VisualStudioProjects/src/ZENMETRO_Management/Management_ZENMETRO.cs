@@ -172,6 +172,10 @@ namespace Business_Layer_ZENMETRO
         public Boolean Dispose(Boolean Saving_Registers)
         {
             Boolean Fail = true;
+            if (Saving_Registers && !Command_Mode_On)
+            {
+                Mode_Command_Activation();
+            }
             if (Command_Mode_On)
             {
                 Fail = Mode_Command_Desactivation(Saving_Registers);

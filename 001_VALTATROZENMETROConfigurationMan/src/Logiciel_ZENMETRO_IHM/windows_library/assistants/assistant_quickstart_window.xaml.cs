@@ -599,7 +599,7 @@ namespace Logiciel_ZENMETRO_IHM
 
                 if (Product_Management1.Get_Status() == Status_Product_enum.PRODUCT_READY)
                 {
-                    this.Treatment_Scan_Success();
+                    Timer_Refreshment.Change(10, 50);
                 }
             }
         }
@@ -632,7 +632,7 @@ namespace Logiciel_ZENMETRO_IHM
 
                 if (Product_Management2.Get_Status() == Status_Product_enum.PRODUCT_READY)
                 {
-                    this.Treatment_Scan_Success();
+                    Timer_Refreshment.Change(10, 50);
                 }
             }
         }
