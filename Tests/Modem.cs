@@ -46,11 +46,11 @@ namespace Business_Layer_ZENMETRO_Tests
 
         #region The windows' calls
         /// <summary>
-        /// Wizard, product page: the product list, then the selected product
+        /// Wizard, product page: the product list (of the given product folder), then the selected product
         /// </summary>
-        public static Interface_Business_ZENMETRO Select(string Family)
+        public static Interface_Business_ZENMETRO Select(string Family, string Folder = null)
         {
-            new Options_Class().Set_Product_Description_Folder(Products);
+            new Options_Class().Set_Product_Description_Folder(Folder ?? Products);
             Interface_Business_ZENMETRO Product = new Interface_Business_ZENMETRO();
             Product.Select_Product(Family);
             return Product;

@@ -86,6 +86,48 @@ namespace Business_Layer_ZENMETRO_Tests
             }
         }
 
+        [Theory]
+        [InlineData(true, Status_Product_enum.PRODUCT_READY)]
+        [InlineData(false, Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM)]
+        public void Later_Version_Interval_Or_Missing_Configuration_File_Is_Handled(bool With_Configuration_File, Status_Product_enum Status)
+        {
+            string Header = File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_Header.xml")).Replace("</Version_List>", "<Version_Interval><compatible_version>V2</compatible_version><version_mask>OTHER-V#####</version_mask></Version_Interval></Version_List>");
+            string Folder = Product_Folder(Header, With_Configuration_File ? File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_V1.xml")) : null);
+            using (Modem Modem = new Modem("interval", "ZENMETRO_RADIO", "ZRM-V1.2.0"))
+            {
+                Interface_Business_ZENMETRO Product = Modem.Select("ZENMETRO_RADIO", Folder);
+                Product.Setup_Port_Parameters(Modem.Port_Parameters(Product, false));
+                Product.Product_Access();
+                Assert.Equal(Status, Product.Get_Status());
+                Product.Dispose(false);
+            }
+        }
+
+        [Fact]
+        public void Pin_Code_Deactivation_Without_Reply_Is_Sent_Once()
+        {
+            string Configuration = File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_V1.xml"));
+            int Pin_Timeout = Configuration.LastIndexOf("<Timeout>200</Timeout>", Configuration.IndexOf("AT+PINOFF"));
+            string Folder = Product_Folder(File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_Header.xml")), Configuration.Remove(Pin_Timeout, 22).Insert(Pin_Timeout, "<Timeout>1</Timeout>"));
+            using (Modem Modem = new Modem("pinoff", "ZENMETRO_RADIO", "ZRM-V1.2.0", "S240=1", "S241=4321"))
+            {
+                Interface_Business_ZENMETRO Product = Modem.Select("ZENMETRO_RADIO", Folder);
+                Product.Setup_Port_Parameters(Modem.Port_Parameters(Product, true));
+                Product.Product_Access();
+                Assert.True(Product.Disable_Code_Pin("4321"));
+                Product.Finalize_Initialization();
+                Product.Global_Function_Management(Product_Global_Operation.GLOBAL_REGISTERS_READING);
+                Modem.Wait_Idle(Product);
+                Product.Send_Data("hi");
+                Assert.Equal("Khi", Modem.Receive(Product));
+                Product.Setup_Service_Value("S101", new List<string>() { "7" });
+                Modem.Wait_Idle(Product);
+                Assert.Equal("0", Product.Description_Product(Product_Information_Type.OPERATION_TO_DO_COUNTER)[0]);
+                Assert.Single(Modem.Commands, Command => Command.StartsWith("AT+PINOFF"));
+                Product.Dispose(false);
+            }
+        }
+
         [Fact]
         public void Closing_With_Save_After_Data_Mode_Sends_The_Save()
         {
@@ -110,6 +152,20 @@ namespace Business_Layer_ZENMETRO_Tests
             ConfigurationManagement Configuration = new ConfigurationManagement();
             Assert.False(Configuration.Check_Configuration_File(null, File_Path));
             Assert.Null(Configuration.Get_Product_Configuration());
+        }
+
+        /// <summary>
+        /// A product folder holding ZENMETRO_RADIO's header and, when given, its V1 configuration file
+        /// </summary>
+        private static string Product_Folder(string Header, string Configuration)
+        {
+            string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(Folder, "ZENMETRO_RADIO_Header.xml"), Header);
+            if (Configuration != null)
+            {
+                File.WriteAllText(Path.Combine(Folder, "ZENMETRO_RADIO_V1.xml"), Configuration);
+            }
+            return Folder;
         }
     }
 }

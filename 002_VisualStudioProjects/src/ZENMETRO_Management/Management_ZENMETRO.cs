@@ -31,11 +31,14 @@ namespace Business_Layer_ZENMETRO
         {
             get
             {
-                List<String> temporary = new List<string>();
-                temporary.AddRange(_Message_To_IHM);
-                _Message_To_IHM.Clear();
-                _Message_Target = "";
-                return temporary;
+                lock (_Message_To_IHM)
+                {
+                    List<String> temporary = new List<string>();
+                    temporary.AddRange(_Message_To_IHM);
+                    _Message_To_IHM.Clear();
+                    _Message_Target = "";
+                    return temporary;
+                }
             }
             set { }
         }
@@ -467,8 +470,11 @@ namespace Business_Layer_ZENMETRO
             {
                 Reading_Register_Value(Service_Name);
             }
-            _Message_Target = Service_Name;
-            _Message_To_IHM.AddRange(Service_Dictionary[Service_Name].Parameter_Current_Value_To_IHM());
+            lock (_Message_To_IHM)
+            {
+                _Message_Target = Service_Name;
+                _Message_To_IHM.AddRange(Service_Dictionary[Service_Name].Parameter_Current_Value_To_IHM());
+            }
             
         }
 
@@ -768,21 +774,24 @@ namespace Business_Layer_ZENMETRO
 
             #region BLUETOOTH MANAGEMENT
 
-            if (Service_Treated == Bluetooth_Scan_Service_Key)
+            lock (_Message_To_IHM)
             {
-                Bluetooth_Scanning_Treatment(Command_Result);
-            }
-            if (Service_Treated == Bluetooth_Status_Connexion_Service_Key)
-            {
-                Bluetooth_Status_Treatment(Command_Result);
-            }
-            if (Service_Treated == Connect_To_Bluetooth_Device_Service_Key)
-            {
-                Bluetooth_Connect_To_Remote_Treatment(Command_Result);
-            }
-            if (Service_Treated == Disconnect_Bluetooth_Service_Key)
-            {
-                Bluetooth_Disonnect_To_Remote_Treatment(Command_Result);
+                if (Service_Treated == Bluetooth_Scan_Service_Key)
+                {
+                    Bluetooth_Scanning_Treatment(Command_Result);
+                }
+                if (Service_Treated == Bluetooth_Status_Connexion_Service_Key)
+                {
+                    Bluetooth_Status_Treatment(Command_Result);
+                }
+                if (Service_Treated == Connect_To_Bluetooth_Device_Service_Key)
+                {
+                    Bluetooth_Connect_To_Remote_Treatment(Command_Result);
+                }
+                if (Service_Treated == Disconnect_Bluetooth_Service_Key)
+                {
+                    Bluetooth_Disonnect_To_Remote_Treatment(Command_Result);
+                }
             }
             #endregion
             
@@ -1006,7 +1015,7 @@ namespace Business_Layer_ZENMETRO
                     Pin_Code_Current_Value = Service_Dictionary[Pin_Code_Value_Service_Key].Product_Current_Value();
                 }
                 Set_Service_Current_Value_From_IHM(Pin_Code_Desactivation_Service_Key, new List<String>{Pin_Code_Current_Value});
-                Service_Sending_Management(Pin_Code_Desactivation_Service_Key);                    
+                Service_Sending_To_Communication_Interface(Pin_Code_Desactivation_Service_Key);                    
             }
         }
         #endregion

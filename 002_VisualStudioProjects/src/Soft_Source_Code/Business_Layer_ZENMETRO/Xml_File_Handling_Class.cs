@@ -274,10 +274,10 @@ namespace Business_Layer_ZENMETRO
             {
                 foreach (Version_Container Version_Item in Version_List)
                 {
-                    Used_Version_Read.Clear();
                     System.Text.RegularExpressions.Regex regex_reading = new System.Text.RegularExpressions.Regex(Version_Item.version_mask.Replace("#", "."));
                     if (regex_reading.IsMatch(firmware_version) == true)
                     {
+                        Used_Version_Read.Clear();
                         index_char_start = 0;
                         for (int index_char = 0; index_char < Version_Item.version_mask.Length; index_char++)
                         {

@@ -229,6 +229,11 @@ namespace Business_Layer_ZENMETRO
                 case Status_Product_enum.CONFIGURATION_FILE_LOADING:
                     // Load the principal config file
                     this.Load_ZENMETRO_Management();
+                    // Stop on a loading problem
+                    if (Status_Product == Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM)
+                    {
+                        break;
+                    }
                     // Set the communication set on it
                     ZENMETRO_Running.Initialize_Communication_Interface(ZENMETRO_Initialization.Get_Communication_Interface());
                     // Set the pin code if it is here
