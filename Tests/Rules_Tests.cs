@@ -79,9 +79,13 @@ namespace Business_Layer_ZENMETRO_Tests
             using (Modem Modem = new Modem("firmware", "ZENMETRO_RADIO", Firmware))
             {
                 Interface_Business_ZENMETRO Product = Modem.Select("ZENMETRO_RADIO");
-                Product.Setup_Port_Parameters(Modem.Port_Parameters(Product, false));
-                Product.Product_Access();
-                Assert.Equal(Status, Product.Get_Status());
+                // The wizard's Previous then Next tries again on the same port
+                for (int Attempt = 0; Attempt < 2; Attempt++)
+                {
+                    Product.Setup_Port_Parameters(Modem.Port_Parameters(Product, false));
+                    Product.Product_Access();
+                    Assert.Equal(Status, Product.Get_Status());
+                }
                 Product.Dispose(false);
             }
         }

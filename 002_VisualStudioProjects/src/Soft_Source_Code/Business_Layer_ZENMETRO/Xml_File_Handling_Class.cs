@@ -97,6 +97,8 @@ namespace Business_Layer_ZENMETRO
                 }
             }
 
+            // A port left open by a failed connection takes no new name
+            Communication_Port.Close_Port();
             Communication_Port.Set_Port_Parameters(Clear_Serial_Parameters);
             return Communication_Port.Open_Port();
         }
