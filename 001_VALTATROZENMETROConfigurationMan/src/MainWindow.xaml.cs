@@ -267,7 +267,7 @@ namespace Logiciel_ZENMETRO_IHM
             Options_Management.Set_Picture_Library_Folder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Bibliothèque Images\\"));
 
             // Init Product Description folder
-            Options_Management.Set_Product_Description_Folder(Path.Combine(Directory.GetCurrentDirectory(), "Descriptions Produit\\"));
+            Options_Management.Set_Product_Description_Folder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Descriptions Produit\\"));
         }
     }
 }

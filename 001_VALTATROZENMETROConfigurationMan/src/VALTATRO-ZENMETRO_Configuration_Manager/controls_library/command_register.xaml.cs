@@ -372,7 +372,7 @@ namespace Logiciel_ZENMETRO_IHM
             _Product_Management = Product_Management;
             Get_Owner_Informations();
             Read_Current_Value();
-            Refresh_Thread = new Thread(Thread_Actualization);
+            Refresh_Thread = new Thread(Thread_Actualization) { IsBackground = true };
             Refresh_Thread.Start();
         }
         #endregion

@@ -191,8 +191,8 @@ namespace Logiciel_ZENMETRO_IHM
                     switch (((Button)sender).Name)
                     {
                         case "Previous_Button":
-                            this.Panel_3.Visibility = Visibility.Visible;
-                            this.Panel_2.Visibility = Visibility.Hidden;
+                            this.Panel_3.Visibility = Visibility.Hidden;
+                            this.Panel_2.Visibility = Visibility.Visible;
                             this.Next_Button.IsEnabled = true;
                             this.Previous_Button.IsEnabled = false;
 
@@ -601,6 +601,14 @@ namespace Logiciel_ZENMETRO_IHM
                 {
                     Timer_Refreshment.Change(10, 50);
                 }
+                else
+                {
+                    Treatment_Scan_Failure();
+                }
+            }
+            else
+            {
+                Treatment_Scan_Failure();
             }
         }
 
@@ -634,6 +642,14 @@ namespace Logiciel_ZENMETRO_IHM
                 {
                     Timer_Refreshment.Change(10, 50);
                 }
+                else
+                {
+                    Treatment_Scan_Failure();
+                }
+            }
+            else
+            {
+                Treatment_Scan_Failure();
             }
         }
     }

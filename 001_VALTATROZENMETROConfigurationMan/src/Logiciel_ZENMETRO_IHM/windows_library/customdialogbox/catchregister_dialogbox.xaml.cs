@@ -74,7 +74,7 @@ namespace Logiciel_ZENMETRO_IHM
         {
             String S = ((TextBox)sender).Text;
 
-            if (System.IO.Path.GetExtension(S) == ".xml" && System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(S)) == true)
+            if (S.IndexOfAny(System.IO.Path.GetInvalidPathChars()) < 0 && System.IO.Path.GetExtension(S) == ".xml" && System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(S)) == true)
             {
                 this.FilePath = S;
                 Launch_Button.IsEnabled = true;

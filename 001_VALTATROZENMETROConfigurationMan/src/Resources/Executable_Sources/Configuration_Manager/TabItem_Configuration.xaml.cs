@@ -65,7 +65,7 @@ namespace Logiciel_ZENMETRO_IHM
 
             Initialize_Register_Boxes();
 
-            Scan_Thread = new Thread(Thread_Refreshment);
+            Scan_Thread = new Thread(Thread_Refreshment) { IsBackground = true };
             Scan_Thread.Start();
 
             // Header

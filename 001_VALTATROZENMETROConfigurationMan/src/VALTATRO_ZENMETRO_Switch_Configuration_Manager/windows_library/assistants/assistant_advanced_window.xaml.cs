@@ -422,7 +422,9 @@ namespace Logiciel_ZENMETRO_IHM
             {
                 Product_Management.Finalize_Initialization();
                 if(Product_Management.Get_Status() == Status_Product_enum.PRODUCT_READY) Treatment_Scan_Success();
+                else Treatment_Scan_Failure();
             }
+            else Treatment_Scan_Failure();
         }
     }
 }
