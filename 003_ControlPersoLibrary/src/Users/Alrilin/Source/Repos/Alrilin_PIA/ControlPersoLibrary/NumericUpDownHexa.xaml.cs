@@ -170,7 +170,8 @@ namespace ControlPersoLibrary
         {
             String val = value as String;
             Object[] objt = new Object[1];
-            objt[0] = Int64.Parse(val, System.Globalization.NumberStyles.AllowHexSpecifier);
+            long parsed;
+            objt[0] = Int64.TryParse(val, System.Globalization.NumberStyles.AllowHexSpecifier, null, out parsed) ? (Object)parsed : Binding.DoNothing;
             return objt;
         }
     }
