@@ -111,8 +111,9 @@ namespace Business_Layer_ZENMETRO_Tests
         public void Pin_Code_Deactivation_Without_Reply_Is_Sent_Once()
         {
             string Configuration = File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_V1.xml"));
-            int Pin_Timeout = Configuration.LastIndexOf("<Timeout>200</Timeout>", Configuration.IndexOf("AT+PINOFF"));
-            string Folder = Product_Folder(File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_Header.xml")), Configuration.Remove(Pin_Timeout, 22).Insert(Pin_Timeout, "<Timeout>1</Timeout>"));
+            string Timeout = "<Timeout>200</Timeout>";
+            int Pin_Timeout = Configuration.LastIndexOf(Timeout, Configuration.IndexOf("AT+PINOFF"));
+            string Folder = Product_Folder(File.ReadAllText(Path.Combine(Modem.Products, "ZENMETRO_RADIO_Header.xml")), Configuration.Remove(Pin_Timeout, Timeout.Length).Insert(Pin_Timeout, "<Timeout>1</Timeout>"));
             using (Modem Modem = new Modem("pinoff", "ZENMETRO_RADIO", "ZRM-V1.2.0", "S240=1", "S241=4321"))
             {
                 Interface_Business_ZENMETRO Product = Modem.Select("ZENMETRO_RADIO", Folder);
