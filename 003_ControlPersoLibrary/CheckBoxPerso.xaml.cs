@@ -16,8 +16,6 @@ namespace ControlPersoLibrary
                 typeof (CheckBoxPerso),
                 new FrameworkPropertyMetadata(new PropertyChangedCallback(OnValueChanged), new CoerceValueCallback(CoerceValue)));
 
-        private Boolean _Value;
-
         public Boolean Value
         {
             get { return (Boolean) GetValue(ValueProperty); }
@@ -30,10 +28,10 @@ namespace ControlPersoLibrary
         // ReSharper disable once UnusedParameter.Local
         private static void OnValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            CheckBoxPerso numUpDown = (CheckBoxPerso) obj;
+            CheckBoxPerso checkBox = (CheckBoxPerso) obj;
 
             RoutedPropertyChangedEventArgs<Boolean> arg = new RoutedPropertyChangedEventArgs<bool>((Boolean) args.OldValue, (Boolean) args.NewValue, ValueChangedEvent);
-            numUpDown.OnValueChanged(arg);
+            checkBox.OnValueChanged(arg);
         }
 
         private static object CoerceValue(DependencyObject element, object value)

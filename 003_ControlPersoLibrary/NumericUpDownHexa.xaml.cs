@@ -145,8 +145,7 @@ namespace ControlPersoLibrary
         {
             Value -= 1;
         }
-        #endregion
-        #region Actions
+
         private void TextChanged_On_TextBox(object sender, TextChangedEventArgs Args)
         {
             Regex regex = new Regex("[^0-9a-fA-F]");
