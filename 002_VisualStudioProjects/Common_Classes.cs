@@ -160,7 +160,7 @@ namespace Business_Layer_ZENMETRO
     public partial class Options_Class
     {
         public static String Configuration_Folder { get; private set; }
-        public static String Picutre_Library_Folder { get; private set; }
+        public static String Picture_Library_Folder { get; private set; }
         public static String Data_File_Folder { get; set; }
 
         public Options_Class()
@@ -174,7 +174,7 @@ namespace Business_Layer_ZENMETRO
 
         public void Set_Picture_Library_Folder(String PictureLibraryFolder)
         {
-            Picutre_Library_Folder = PictureLibraryFolder;
+            Picture_Library_Folder = PictureLibraryFolder;
         }
 
         public void Set_Product_Description_Folder(String ProductDescriptionFolder)

@@ -30,7 +30,7 @@ namespace Business_Layer_ZENMETRO
             if (Regular_expression!="" && Regular_expression!=null)
             {
                 Regex Checking_Regex = new Regex(Regular_expression);
-                Current_value = Checking_Regex.Replace(arg, "0");;
+                Current_value = Checking_Regex.Replace(arg, "0");
             }
             else
             {

@@ -158,7 +158,7 @@ namespace Business_Layer_ZENMETRO
 
             Running_Thread.Start();
             Timeout_Reach = false;
-            Instruction_Timer = new Timer(this.Callback_Timeout, null, -1, 200);
+            Instruction_Timer = new Timer(this.Callback_Timeout, null, Timeout.Infinite, 200);
             Interface_Update_On_Modify = true;
         }
 
@@ -790,7 +790,7 @@ namespace Business_Layer_ZENMETRO
                 }
                 if (Service_Treated == Disconnect_Bluetooth_Service_Key)
                 {
-                    Bluetooth_Disonnect_To_Remote_Treatment(Command_Result);
+                    Bluetooth_Disconnect_To_Remote_Treatment(Command_Result);
                 }
             }
             #endregion
@@ -851,7 +851,7 @@ namespace Business_Layer_ZENMETRO
             _Message_Target = Connect_To_Bluetooth_Device_Service_Key;
         }
 
-        private void Bluetooth_Disonnect_To_Remote_Treatment(String Command_Result)
+        private void Bluetooth_Disconnect_To_Remote_Treatment(String Command_Result)
         {
             if (Command_Result == "CONFIRMATION")
             {

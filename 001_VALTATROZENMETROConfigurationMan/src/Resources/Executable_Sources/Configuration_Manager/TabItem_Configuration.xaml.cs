@@ -163,7 +163,7 @@ namespace Logiciel_ZENMETRO_IHM
             Picture_Product.BeginInit();
             try
             {
-                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picutre_Library_Folder, _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_PICTURE, Serial_Parameter.PORT_NAME)[0]));
+                Picture_Product.UriSource = new Uri(Path.Combine(Business_Layer_ZENMETRO.Options_Class.Picture_Library_Folder, _Product_Management.Description_Product(Business_Layer_ZENMETRO.Product_Information_Type.PRODUCT_PICTURE, Serial_Parameter.PORT_NAME)[0]));
 
                 Picture_Product.DecodePixelWidth = 500;
                 Picture_Product.EndInit();
