@@ -30,8 +30,6 @@ namespace Logiciel_ZENMETRO_IHM
 
         private short Assistant_Position;
 
-        private string previous_status = "";
- 
         private Thread Thread_Access;
 
         private Timer Timer_Refreshment;
@@ -349,7 +347,7 @@ namespace Logiciel_ZENMETRO_IHM
             switch (Product_Management.Get_Status())
             {
                 case Status_Product_enum.PRODUCT_READY:
-                    Timer_Refreshment.Change(-1, -1);
+                    Timer_Refreshment.Change(Timeout.Infinite, Timeout.Infinite);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Success));
                     Timer_Refreshment.Dispose();
                     break;
@@ -360,12 +358,12 @@ namespace Logiciel_ZENMETRO_IHM
                 case Status_Product_enum.CONFIGURATION_FILE_LOADING_PROBLEM:
                 case Status_Product_enum.INCOMPATIBLE_SOFTWARE_VERSION:
                 case Status_Product_enum.INCOMPATIBLE_PRODUCT:
-                    Timer_Refreshment.Change(-1, -1);
+                    Timer_Refreshment.Change(Timeout.Infinite, Timeout.Infinite);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Treatment_Scan_Failure));
                     Timer_Refreshment.Dispose();
                     break;
                 case Status_Product_enum.PIN_CODE_REQUEST:
-                    Timer_Refreshment.Change(-1, 0);
+                    Timer_Refreshment.Change(Timeout.Infinite, 0);
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Timer_Treatment_Delegate(Code_Pin_Window_Management));
                     break;
                 case Status_Product_enum.INITIALIZATION:
@@ -378,9 +376,7 @@ namespace Logiciel_ZENMETRO_IHM
 
         private void Increment_Progress_Bar()
         {
-            String Current_status =  Product_Management.Get_String_Status();
-            previous_status = Current_status;
-            Scan_Status_Display.Content = previous_status;
+            Scan_Status_Display.Content = Product_Management.Get_String_Status();
             if (ProgressBarBox.Value == ProgressBarBox.Maximum)
             {
                 ProgressBarBox.Value = 0;

@@ -64,7 +64,7 @@ namespace Logiciel_ZENMETRO_IHM
                 if (value == true)
                 {
                     this.Scan_Button.IsEnabled = false;
-                    this.Disonnect_Button.IsEnabled = true;
+                    this.Disconnect_Button.IsEnabled = true;
 
                     this.Remote_Address_Box.IsEnabled = false;
                     this.Connect_Button.IsEnabled = false;
@@ -74,7 +74,7 @@ namespace Logiciel_ZENMETRO_IHM
                 else
                 {
                     this.Scan_Button.IsEnabled = true;
-                    this.Disonnect_Button.IsEnabled = false;
+                    this.Disconnect_Button.IsEnabled = false;
 
                     this.Remote_Address_Box.IsEnabled = true;
 
@@ -94,7 +94,7 @@ namespace Logiciel_ZENMETRO_IHM
             this.Scan_Button.Click += this.Handler_Scan_Treatment;
             this.Scan_Address_Box.SelectionChanged += this.Handler_Selected_Item;
             this.Connect_Button.Click += this.Handler_Connection_To_Remote;
-            this.Disonnect_Button.Click += this.Handler_Disconnect_Bluetooth;
+            this.Disconnect_Button.Click += this.Handler_Disconnect_Bluetooth;
 
             this.Closing += this.Closing_Event;
         }

@@ -152,7 +152,7 @@ namespace Logiciel_ZENMETRO_IHM
                     case "Liste":
                         return _ListeBox.SelectedIndex.ToString();
                     case "Hexadecimal":
-                        return Convert.ToInt64(_NumericUpDownHexaBox.Value).ToString("X");
+                        return _NumericUpDownHexaBox.Value.ToString("X");
                     case "Texte":
                         return _TextBox.Text;
                     default:

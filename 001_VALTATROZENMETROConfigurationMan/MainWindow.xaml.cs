@@ -27,7 +27,7 @@ namespace Logiciel_ZENMETRO_IHM
             this.Menu_0_4.Click += this.Click_Menu_0_4;
             this.Menu_1.Click += this.Click_Menu_1;
             this.Menu_3_0.Click += this.Click_Menu_3_0;
-            this.Menu_3_1.Click += this.Clik_Menu_3_1;
+            this.Menu_3_1.Click += this.Click_Menu_3_1;
 
             this.Closing += this.Closing_Management;
             this.Window_Container.SelectionChanged += this.Handler_Window_Container_Changed;
@@ -49,13 +49,11 @@ namespace Logiciel_ZENMETRO_IHM
 
             if ((Return_Close_Window == true) && (Return_Close_Window != null))
             {
-				Confirm_DialogBox Confirm_DialogBox_Font;
-				Confirm_DialogBox_Font = new Confirm_DialogBox("Register has been reset and stored on the product.\nThe last configuration has been erased.", false, "OK", "Cancel");
+				Confirm_DialogBox Confirm_DialogBox_Font = new Confirm_DialogBox("Register has been reset and stored on the product.\nThe last configuration has been erased.", false, "OK", "Cancel");
 				Confirm_DialogBox_Font.Owner = this;
 				Confirm_DialogBox_Font.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-				Confirm_DialogBox Dialog = Confirm_DialogBox_Font;
 
-                Dialog.ShowDialog();
+                Confirm_DialogBox_Font.ShowDialog();
 
                 this.Window_Container.Items.Add(new TabItem_QuickStart(Quick_Start_Window_Font.Product_Management1, Quick_Start_Window_Font.Product_Management2));
                 this.Window_Container.SelectedIndex = this.Window_Container.Items.Count - 1;
@@ -145,7 +143,7 @@ namespace Logiciel_ZENMETRO_IHM
             About_Window_Font.ShowDialog();
         }
 
-        private void Clik_Menu_3_1(object sender, RoutedEventArgs Args)
+        private void Click_Menu_3_1(object sender, RoutedEventArgs Args)
         {
             if (this.Window_Container.SelectedItem != null && this.Window_Container.SelectedItem.GetType() == typeof(TabItem_Configuration) && ((TabItem_Configuration)this.Window_Container.SelectedItem)._Product_Management.Is_Register_Supported("S230"))
             {

@@ -23,11 +23,11 @@ namespace Logiciel_ZENMETRO_IHM
                 Abort_Button.Visibility = Visibility.Visible;
                 Abort_Button.Click += new RoutedEventHandler(Handler_Abort_Treatment);
             }             
-            Init_Progess_Window();
+            Init_Progress_Window();
             _Running_Operation = Running_Operation;
         }
 
-        void Init_Progess_Window()
+        void Init_Progress_Window()
         {
             _Handler = new Handler_Progress_Bar(Increment_Bar_Function);
             this.Closing += new System.ComponentModel.CancelEventHandler(Handler_Catch_Closing_Event);

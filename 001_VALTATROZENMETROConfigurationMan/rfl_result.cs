@@ -15,7 +15,7 @@ class rfl_result
     public rfl_result(string status, uint prr)
     {
         uint tmp = 100 - prr;
-        _id = lastID = ++lastID;
+        _id = ++lastID;
         _rssilocal = "";
         _rssiremote = "";
         _data = "";
@@ -27,7 +27,7 @@ class rfl_result
     public rfl_result(string rLocal, string rRemote, string status, uint prr, string payload)
     {
         uint tmp = 100 - prr;
-        _id = lastID = ++lastID;
+        _id = ++lastID;
         _rssilocal = rLocal;
         _rssiremote = rRemote;
         _data = payload;

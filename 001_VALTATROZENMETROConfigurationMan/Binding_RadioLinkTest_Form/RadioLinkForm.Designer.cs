@@ -210,7 +210,7 @@ namespace Binding_RadioLinkTest_Form
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Installation Management";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.RadioLinkForm_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.RadioLinkForm_Load);
             this.Shown += new System.EventHandler(this.RadioLinkForm_Shown);
             ((System.ComponentModel.ISupportInitialize)(this.grid)).EndInit();
             this.ResumeLayout(false);

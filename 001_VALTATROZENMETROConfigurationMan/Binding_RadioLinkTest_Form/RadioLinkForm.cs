@@ -15,7 +15,7 @@ namespace Binding_RadioLinkTest_Form
 {
     public partial class RadioLinkForm : Form
     {
-        #region strucure_definitions
+        #region structure_definitions
 
         public enum DialogBox_FSM
         {
@@ -74,9 +74,9 @@ namespace Binding_RadioLinkTest_Form
         private Interface_Business_ZENMETRO _Product_Management;
         //! Thread to invoke read funtion with execption + process event
         public Thread Thread_Refresh_RLT_Panel;
-        //! Delegate to initiate write treatment for timer
-        private Treatment_Data_On_Communication Delegate_Read_Data;
         //! Delegate to use for read callback
+        private Treatment_Data_On_Communication Delegate_Read_Data;
+        //! Delegate to initiate write treatment for timer
         private Treatment_Data_On_Communication Delegate_Write_Data;
         //! Delegate for computation and display
         private Treatment_Data_On_CommunicationDisplay Delegate_Display_Data;        
@@ -87,7 +87,7 @@ namespace Binding_RadioLinkTest_Form
         private uint Timer_Tout = 2000;
         #endregion
 
-        #region Binding_Form_Intialisation
+        #region Binding_Form_Initialisation
         /*-------------------------------------------------------------*/
 
         public RadioLinkForm(Interface_Business_ZENMETRO Product_Management)
@@ -171,7 +171,7 @@ namespace Binding_RadioLinkTest_Form
         #region View_Events_Handler
         /*-----------------------------------------------------------------*/
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void RadioLinkForm_Load(object sender, EventArgs e)
         {
             bsR.Add(new rfl_result());
             grid.DataSource = bsR;
@@ -326,7 +326,7 @@ namespace Binding_RadioLinkTest_Form
         /////////////////////////////////////////////////////
         // Communication Manager
         /////////////////////////////////////////////////////
-        #region Communictaion_Manager
+        #region Communication_Manager
 
         //! called on communication Manager  -------------------- 
         private void Handler_Delegate_Write_Data(string Text_To_Write)
@@ -395,14 +395,14 @@ namespace Binding_RadioLinkTest_Form
                 if (fsm.isLocal_Rssi == true)
                 {
                     Rx = RXFrame.Substring(2);	/* payload RX frame from RLT_demo */
-                    R1_rssi = Build_RSSISTring(RXFrame[0]);
-                    R2_rssi = Build_RSSISTring(RXFrame[1]);
+                    R1_rssi = Build_RSSIString(RXFrame[0]);
+                    R2_rssi = Build_RSSIString(RXFrame[1]);
                 }
                 else
                 {
                     Rx = RXFrame.Substring(1);	/* payload RX frame from RLT_rfrssi */
                     R1_rssi = "n/a";
-                    R2_rssi = Build_RSSISTring(RXFrame[0]);
+                    R2_rssi = Build_RSSIString(RXFrame[0]);
 
                 }
                 
@@ -455,7 +455,7 @@ namespace Binding_RadioLinkTest_Form
                     {
                         this.Invoke(Delegate_Write_Data, Build_TXFrame());
                         /* configure timer to refresh display first 20ms after 2s*/
-                        Timer_Refreshment = new System.Threading.Timer(new TimerCallback(Timer_Handler1), null, Timer_Tout, 20);
+                        Timer_Refreshment = new System.Threading.Timer(new TimerCallback(Timer_Handler), null, Timer_Tout, 20);
                         
                         fsm.status = DialogBox_FSM.FSM_RUNNING;
                         return true;
@@ -486,7 +486,7 @@ namespace Binding_RadioLinkTest_Form
         private delegate void Timer_Treatment_Delegate();
 
         //! Timer to reset current timer and to refresh display ------*/
-        void Timer_Handler1(object StateInfo)
+        void Timer_Handler(object StateInfo)
         {
 
             /* reset current timer */
@@ -552,7 +552,7 @@ namespace Binding_RadioLinkTest_Form
             fsm.statistic.CurrentTxString = Res;
             return Res;
         }
-        private string Build_RSSISTring(char RssiValue)
+        private string Build_RSSIString(char RssiValue)
         {
             /* convert RSSI in string */
             string Rssi;
@@ -561,7 +561,7 @@ namespace Binding_RadioLinkTest_Form
             Rssi_Value = Convert.ToInt64(RssiValue);
 
             Rssi = "-";
-            Rssi += (Convert.ToInt64(Rssi_Value)).ToString();
+            Rssi += Rssi_Value.ToString();
             Rssi += " dBm";
 
             return Rssi;
