@@ -179,6 +179,7 @@ namespace Logiciel_ZENMETRO_IHM
                     FontWeight = FontWeights.Bold
                 };
                 Product_List_Container.Items.Add(No_Product);
+                Next_Button.IsEnabled = false;
             }
             else
             {

@@ -42,6 +42,7 @@ namespace Logiciel_ZENMETRO_IHM
             this.Cancel_Button.Click += new RoutedEventHandler(this.Cancel_Click);
             this.Previous_Button.Click += new RoutedEventHandler(Assistant_Moving);
             this.Next_Button.Click += new RoutedEventHandler(Assistant_Moving);
+            this.Product_List_Container.SelectionChanged += new SelectionChangedEventHandler(productListSelect);
             this.Closed += new EventHandler(Closer_Cleaner);
 
             this.MyDelegate = new Access_Delegate(Access_Product_Management);
@@ -288,7 +289,7 @@ namespace Logiciel_ZENMETRO_IHM
         }
         private void productListSelect(object sender, RoutedEventArgs Args)
         {
-            if (getSelectedProductname() != "")
+            if (getSelectedProductname() != "No_Product")
             {
                 this.Next_Button.IsEnabled = true;
             }

@@ -124,7 +124,7 @@ namespace Logiciel_ZENMETRO_IHM
         
         private void Check_Remote_Address_Box()
         {
-            Regex Check_Mac_Address = new Regex("^([A-Fa-f0-9]){12,12}");
+            Regex Check_Mac_Address = new Regex("^([A-Fa-f0-9]){12,12}$");
 
             if (Check_Mac_Address.IsMatch(Remote_Address_Box.Text))
             {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Collections.Generic;
 using System.Threading;
+using System.Windows.Threading;
 
 using Business_Layer_ZENMETRO;
 using Generic_Tools;
@@ -31,7 +32,9 @@ namespace Logiciel_ZENMETRO_IHM
 
             this.Closing += this.Closing_Management;
             this.Window_Container.SelectionChanged += this.Handler_Window_Container_Changed;
-            Thread.Sleep(2000);
+            DispatcherFrame Opening_Frame = new DispatcherFrame();
+            new DispatcherTimer(TimeSpan.FromSeconds(2), DispatcherPriority.Normal, (Sender, Args) => { ((DispatcherTimer)Sender).Stop(); Opening_Frame.Continue = false; }, this.Dispatcher);
+            Dispatcher.PushFrame(Opening_Frame);
             Opening_Window_Management.Close();
 
             this.Init_Options();

@@ -80,6 +80,8 @@ namespace Binding_RadioLinkTest_Form
         private Treatment_Data_On_Communication Delegate_Write_Data;
         //! Delegate for computation and display
         private Treatment_Data_On_CommunicationDisplay Delegate_Display_Data;        
+        //! Lock of the reception buffers, filled by the read handler and swapped by the timer
+        private object Buffer_Lock = new object();
         
         //! Timer to get free running operation. Note: not use Thread_Refresh_RLT because when thread is not in the right state memory leak
         private System.Threading.Timer Timer_Refreshment;
@@ -341,13 +343,16 @@ namespace Binding_RadioLinkTest_Form
             if (Read_Text.Length != 0)
             {
                 /* test the current reading buffer */
-                if (fsm.isReadOnBuf1 == true)
+                lock (Buffer_Lock)
                 {
-                    fsm.rXBuf2 += Read_Text;
-                }
-                else
-                {
-                    fsm.rXBuf1 += Read_Text;
+                    if (fsm.isReadOnBuf1 == true)
+                    {
+                        fsm.rXBuf2 += Read_Text;
+                    }
+                    else
+                    {
+                        fsm.rXBuf1 += Read_Text;
+                    }
                 }
             }
         }
@@ -471,9 +476,12 @@ namespace Binding_RadioLinkTest_Form
                             return true;
                         default:
                             fsm.status = DialogBox_FSM.FSM_CLOSING;
-                            /* wait for timer exit */
+                            /* wait for timer exit, handling its calls meanwhile */
                             for (Time_To_Stop = (Int32)(Timer_Tout * 1.5); fsm.status != DialogBox_FSM.FSM_IDLE && Time_To_Stop >= 0; Time_To_Stop -= 10)
+                            {
+                                Application.DoEvents();
                                 Thread.Sleep(10);
+                            }
                             return true;
                     }
                     //--------------------------------------------
@@ -500,37 +508,45 @@ namespace Binding_RadioLinkTest_Form
             switch (fsm.status)
             {
                 case DialogBox_FSM.FSM_RUNNING:
-                    /* grabage rXBuf1 and using new data buffer */
-                    /* evaluate which buffer can be reset */
-                    fsm.isReadOnBuf1 ^= true;
-
-                    /* get available data */
                     string RxData;
-                    if (fsm.isReadOnBuf1 == true)
+                    lock (Buffer_Lock)
                     {
-                        RxData = fsm.rXBuf1;
-                        /* update the reference of reading buffer */
-                        fsm.rXBuf2 = "";
-                    }
-                    else
-                    {
-                        RxData = fsm.rXBuf2;
-                        /* update the reference of reading buffer */
-                        fsm.rXBuf1 = "";
+                        /* grabage rXBuf1 and using new data buffer */
+                        /* evaluate which buffer can be reset */
+                        fsm.isReadOnBuf1 ^= true;
+
+                        /* get available data */
+                        if (fsm.isReadOnBuf1 == true)
+                        {
+                            RxData = fsm.rXBuf1;
+                            /* update the reference of reading buffer */
+                            fsm.rXBuf2 = "";
+                        }
+                        else
+                        {
+                            RxData = fsm.rXBuf2;
+                            /* update the reference of reading buffer */
+                            fsm.rXBuf1 = "";
+                        }
                     }
                     try
                     {
                         /* call of this allow to have exception if Communication_Port change state such as close */
                         this.Invoke(Delegate_Display_Data, RxData, fsm.statistic.CurrentTxString);
 
-                        /* Send data */
-                        this.Invoke(Delegate_Write_Data, Build_TXFrame());
+                        /* Send data while the test runs */
+                        if (fsm.status == DialogBox_FSM.FSM_RUNNING)
+                            this.Invoke(Delegate_Write_Data, Build_TXFrame());
                         // Start Timer for next schedule
                         Timer_Refreshment.Change((int)Timer_Tout, 20);
                     }
-                    catch
+                    catch (Exception Error)
                     {
-
+                        /* the test stops: Stop then Start runs it again */
+                        Timer_Refreshment.Dispose();
+                        fsm.status = DialogBox_FSM.FSM_IDLE;
+                        if (fsm.isFormClosing == false)
+                            MessageBox.Show("Radio link test stopped: " + Error.Message);
                     }
                     break;
                 case DialogBox_FSM.FSM_IDLE:
