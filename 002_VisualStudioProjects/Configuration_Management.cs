@@ -16,7 +16,7 @@ namespace Business_Layer_ZENMETRO
         
         public bool Check_Configuration_File(ZENMETRO_Management Product_Management, string FilePath)
         {
-            FileStream File_Opening;
+            FileStream File_Opening = null;
             try
             {
                 // Open the file
@@ -39,6 +39,8 @@ namespace Business_Layer_ZENMETRO
             }
             catch 
             {
+                if (File_Opening != null)
+                    File_Opening.Close();
                 ConfigurationLoaded = new ConfigurationFile();
                 return false;
             }
@@ -59,10 +61,12 @@ namespace Business_Layer_ZENMETRO
                 }
             }
             // Generate file
-            FileStream File_Opening = new FileStream(FilePath, FileMode.Create);
-            XmlSerializer Serializer = new XmlSerializer(typeof(ConfigurationFile));
-            Serializer.Serialize(File_Opening, Configuration_To_File);
-            File_Opening.Close();
+            using (FileStream File_Opening = new FileStream(FilePath, FileMode.Create))
+            {
+                XmlSerializer Serializer = new XmlSerializer(typeof(ConfigurationFile));
+                Serializer.Serialize(File_Opening, Configuration_To_File);
+                File_Opening.Close();
+            }
         }
         public void Write_Registers(ZENMETRO_Management Product_Management)
         {

@@ -575,13 +575,15 @@ namespace Business_Layer_ZENMETRO
             try
             {
                     // Load the configuration file
-                FileStream File_Opening = new FileStream(Available_Product_Dictionary[Product_Name], FileMode.Open, FileAccess.Read);
-                XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
+                using (FileStream File_Opening = new FileStream(Available_Product_Dictionary[Product_Name], FileMode.Open, FileAccess.Read))
+                {
+                    XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
 
-                ZENMETRO_Header Product_Parameters = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
-                // Store values
-                File_Opening.Close();
-                return Product_Parameters;
+                    ZENMETRO_Header Product_Parameters = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
+                    // Store values
+                    File_Opening.Close();
+                    return Product_Parameters;
+                }
             }
             catch (Exception)
             {
@@ -599,12 +601,14 @@ namespace Business_Layer_ZENMETRO
                 // Define the product name
                 Product_Family_Name = Product_Name;
                 // Load the configuration file
-                FileStream File_Opening = new FileStream(Available_Product_Dictionary[Product_Name], FileMode.Open, FileAccess.Read);
-                XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
+                using (FileStream File_Opening = new FileStream(Available_Product_Dictionary[Product_Name], FileMode.Open, FileAccess.Read))
+                {
+                    XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
 
-                ZENMETRO_Initialization = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
-                // Store values
-                File_Opening.Close();
+                    ZENMETRO_Initialization = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
+                    // Store values
+                    File_Opening.Close();
+                }
 
                 // Update status to communication state
                 Status_Product = Status_Product_enum.COMMUNICATION_INITIALIZATION;
@@ -621,12 +625,14 @@ namespace Business_Layer_ZENMETRO
                 try
                 {
                     //Load all the configurations file setting
-                    FileStream File_Opening = new FileStream(Version_Product_Config_File_Name, FileMode.Open, FileAccess.Read);
-                    XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Management));
+                    using (FileStream File_Opening = new FileStream(Version_Product_Config_File_Name, FileMode.Open, FileAccess.Read))
+                    {
+                        XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Management));
 
-                    ZENMETRO_Running = (ZENMETRO_Management)Serializer.Deserialize(File_Opening);
-                    // Store values
-                    File_Opening.Close();
+                        ZENMETRO_Running = (ZENMETRO_Management)Serializer.Deserialize(File_Opening);
+                        // Store values
+                        File_Opening.Close();
+                    }
                 }
                 catch
                 {

@@ -53,7 +53,7 @@ namespace Business_Layer_ZENMETRO
         {
             List<string> Description = new List<string>();
             Description.Add(Max_Length.ToString());
-            if (Regular_expression != "" || Regular_expression == null)
+            if (Regular_expression != "" && Regular_expression != null)
             {
                 Description.Add(Regular_expression);
             }

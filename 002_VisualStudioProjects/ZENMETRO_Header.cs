@@ -288,13 +288,14 @@ namespace Business_Layer_ZENMETRO
                                 index_char_start = index_char;
                                 for (; index_char < Version_Item.version_mask.Length && Version_Item.version_mask[index_char] == '#'; index_char++) ;
                                 Used_Version_Read.Add(firmware_version.Substring(index_char_start, index_char - index_char_start));
+                                index_char--;
                             }
                             else if (Version_Item.version_mask[index_char] != firmware_version[index_char])
                             {
                                 index_char = Version_Item.version_mask.Length + 1;
                             }
 
-                            if (index_char == Version_Item.version_mask.Length)
+                            if (index_char == Version_Item.version_mask.Length - 1)
                             {
                                 Product_Pin_Code_IsEnabled = false;
                                 Product_Mode_Command_Active = true;
