@@ -19,13 +19,14 @@ namespace ControlPersoLibrary
             {
                 MaxValue = value;
                 MaxLength = value.ToString().Length;
+                CoerceValue(ValueProperty);
             }
         }
 
         public decimal Minimum
         {
             get { return MinValue; }
-            set { MinValue = value; }
+            set { MinValue = value; CoerceValue(ValueProperty); }
         }
 
         #endregion
@@ -183,8 +184,9 @@ namespace ControlPersoLibrary
         private void TextChanged_On_TextBox(object sender, TextChangedEventArgs Args)
         {
             Regex regex = new Regex("[^0-9]+");
+            int caretFromEnd = (sender as TextBox).Text.Length - (sender as TextBox).CaretIndex;
             (sender as TextBox).Text = regex.Replace((sender as TextBox).Text, "");
-            (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
+            (sender as TextBox).CaretIndex = Math.Max(0, (sender as TextBox).Text.Length - caretFromEnd);
         }
         #endregion
 

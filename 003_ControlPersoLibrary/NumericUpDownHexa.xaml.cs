@@ -18,13 +18,14 @@ namespace ControlPersoLibrary
             set
             {
                 MaxValue = value;
+                CoerceValue(ValueProperty);
             }
         }
 
         public long Minimum
         {
             get { return MinValue; }
-            set { MinValue = value; }
+            set { MinValue = value; CoerceValue(ValueProperty); }
         }
 
         private int Nb_Digits = 4;
@@ -149,8 +150,9 @@ namespace ControlPersoLibrary
         private void TextChanged_On_TextBox(object sender, TextChangedEventArgs Args)
         {
             Regex regex = new Regex("[^0-9a-fA-F]");
+            int caretFromEnd = (sender as TextBox).Text.Length - (sender as TextBox).CaretIndex;
             (sender as TextBox).Text = regex.Replace((sender as TextBox).Text, "");
-            (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
+            (sender as TextBox).CaretIndex = Math.Max(0, (sender as TextBox).Text.Length - caretFromEnd);
         }
         #endregion
 
