@@ -65,7 +65,6 @@ namespace Business_Layer_ZENMETRO
             {
                 XmlSerializer Serializer = new XmlSerializer(typeof(ConfigurationFile));
                 Serializer.Serialize(File_Opening, Configuration_To_File);
-                File_Opening.Close();
             }
         }
         public void Write_Registers(ZENMETRO_Management Product_Management)

@@ -580,8 +580,6 @@ namespace Business_Layer_ZENMETRO
                     XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
 
                     ZENMETRO_Header Product_Parameters = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
-                    // Store values
-                    File_Opening.Close();
                     return Product_Parameters;
                 }
             }
@@ -606,8 +604,6 @@ namespace Business_Layer_ZENMETRO
                     XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Header));
 
                     ZENMETRO_Initialization = (ZENMETRO_Header)Serializer.Deserialize(File_Opening);
-                    // Store values
-                    File_Opening.Close();
                 }
 
                 // Update status to communication state
@@ -630,8 +626,6 @@ namespace Business_Layer_ZENMETRO
                         XmlSerializer Serializer = new XmlSerializer(typeof(ZENMETRO_Management));
 
                         ZENMETRO_Running = (ZENMETRO_Management)Serializer.Deserialize(File_Opening);
-                        // Store values
-                        File_Opening.Close();
                     }
                 }
                 catch
